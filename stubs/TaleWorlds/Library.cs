@@ -172,7 +172,7 @@ namespace TaleWorlds.Library.CommandLineFunctionality
                 return "";
 
             MethodInfo command = AppDomain.CurrentDomain.GetAssemblies()
-                .Where(a => !a.IsDynamic)
+                .Where(a => !a.IsDynamic && a.GetReferencedAssemblies().Any(r => r.Name == typeof(DeveloperConsole).Assembly.GetName().Name))
                 .SelectMany(TypesOf)
                 .SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
                 .FirstOrDefault(m => m.GetCustomAttribute<CommandLineArgumentFunctionAttribute>() is { } a
