@@ -59,7 +59,7 @@ namespace KingdomPoliticsExpanded.Example
             return kingdom;
         }
 
-        private Clan AddClan(string id, string name, Kingdom kingdom, int tier)
+        public Clan AddClan(string id, string name, Kingdom kingdom, int tier)
         {
             Clan clan = new Clan(id, name, kingdom?.Culture ?? Northern) { Kingdom = kingdom, Tier = tier, Influence = 100f * tier };
             clan.Leader = new Hero(id + "_leader", name + " Leader", clan) { Gold = 5000 * tier };
