@@ -271,7 +271,7 @@ namespace KingdomPoliticsExpanded
 
         /// <summary>
         /// The amount is not used. Growth above 2 per day gives 0, growth at or below 0 gives 50,
-        /// and values in between give 20 per point, so 1.5 gives 30.
+        /// and values in between fall from 40 by 20 per point, so 1.5 gives 10.
         /// </summary>
         internal static float GetSettlementProsperitySupport(Settlement s, float amount)
         {
@@ -282,7 +282,7 @@ namespace KingdomPoliticsExpanded
             if (prosChange > 2f) return 0f;
            
             if (prosChange <= 0f) return 50f;          
-            return (prosChange * .5f) * 40f;
+            return (1f - prosChange * .5f) * 40f;
 
 
         }

@@ -34,10 +34,10 @@ namespace KingdomPoliticsExpanded.Policies
                     continue;
                 }
 
-                // A zero or negative food change adds 50. A change between 0 and 5 adds change
-                // times 8, so 2.5 adds 20.
+                // A zero or negative food change adds 50. A change between 0 and 5 adds 40 less 8
+                // per point, so 1 adds 32.
                 if (foodChanges <= 0f) { negativeRatingSum += 50f; }
-                else negativeRatingSum += foodChanges * 0.2f * 40f;
+                else negativeRatingSum += (1f - foodChanges * 0.2f) * 40f;
             }
 
             positiveRatingSum = Utilities.GetClanLoyaltySupport(clan, 0.2f);

@@ -113,11 +113,11 @@ namespace KingdomPoliticsExpanded.Tests
             World world = Game.StartCampaign();
             PolicyObject policy = SubModule.CustomPolicies.ForeignCitizenship;
 
-            // Lords hold a castle of another culture: loyalty 83.33 * 0.5 and prosperity 24 for;
+            // Lords hold a castle of another culture: loyalty 83.33 * 0.5 and prosperity 16 for;
             // the kingdom's own town, loyalty 50 * 0.1 against.
             var decision = new KingdomPolicyDecision(world.NorthRulers, policy);
             var outcomes = decision.DetermineInitialCandidates().ToList();
-            Assert.Equal(65.667f, decision.DetermineSupport(world.NorthLords, outcomes[0]), 3);
+            Assert.Equal(57.667f, decision.DetermineSupport(world.NorthLords, outcomes[0]), 3);
             Assert.Equal(5f, decision.DetermineSupport(world.NorthLords, outcomes[1]), 3);
 
             world.North.ActivePolicies.Add(policy);

@@ -44,6 +44,18 @@ namespace KingdomPoliticsExpanded.Tests
         }
 
         [Fact]
+        public void HuntingRightsWeighsAFoodGainBelowFiveMoreTheSmallerItIs()
+        {
+            World world = Game.StartCampaign();
+            var decision = new KingdomPolicyDecision(world.NorthRulers, DefaultPolicies.HuntingRights);
+
+            // The lords' castle gains 4 - prosperity / 500 food: 2 gives 40 - 16, 0.1 gives 40 - 0.8.
+            Assert.Equal(24f, Support(decision, world.NorthLords).enforce, 3);
+            world.NorthCastle.Town.Prosperity = 1950f;
+            Assert.Equal(39.2f, Support(decision, world.NorthLords).enforce, 3);
+        }
+
+        [Fact]
         public void LikelihoodIsTheShareOfSupportersAndPeerageDoublesTierFourClans()
         {
             World world = Game.StartCampaign();

@@ -35,12 +35,15 @@ namespace KingdomPoliticsExpanded.Tests
         }
 
         [Fact]
-        public void ProsperitySupportIsTwentyAPointBetweenZeroAndTwo()
+        public void ProsperitySupportFallsTwentyAPointFromFortyBetweenZeroAndTwo()
         {
             World world = Game.StartCampaign();
             var town = world.NorthTown.Town;
 
-            Assert.Equal(24f, Utilities.GetSettlementProsperitySupport(world.NorthTown, 1f), 3);
+            // Growth of 1.2 (food 1, security 60) gives 40 - 24; weak growth of 0.2 gets more.
+            Assert.Equal(16f, Utilities.GetSettlementProsperitySupport(world.NorthTown, 1f), 3);
+            town.Security = 10f;
+            Assert.Equal(36f, Utilities.GetSettlementProsperitySupport(world.NorthTown, 1f), 3);
             town.Security = 150f;
             Assert.Equal(0f, Utilities.GetSettlementProsperitySupport(world.NorthTown, 1f));
             town.Security = 50f;
