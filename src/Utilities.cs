@@ -26,10 +26,10 @@ namespace KingdomPoliticsExpanded
         /// Daily trade tax from the accumulated pool: with 1000 accumulated and a smoothing
         /// fraction of 0.2, the base is 5000 before perk bonuses.
         /// </summary>
-        internal static float GetTownTaffifs(Town town)
+        internal static float GetTownTariffs(Town town)
         {
             // The cast to int truncates the smoothed base before perks are applied.
-            ExplainedNumber explainedNumber = new ExplainedNumber((int)(town.TradeTaxAccumulated / Campaign.Current.Models.ClanFinanceModel.RevenueSmoothenFraction()), false, (TextObject)null);
+            ExplainedNumber explainedNumber = new ExplainedNumber((int)(town.TradeTaxAccumulated / Campaign.Current.Models.ClanFinanceModel.RevenueSmoothenFraction()), false, null);
             Helpers.PerkHelper.AddPerkBonusForTown(DefaultPerks.Trade.ContentTrades, town, ref explainedNumber);
             Helpers.PerkHelper.AddPerkBonusForTown(DefaultPerks.Crossbow.Steady, town, ref explainedNumber);
             Helpers.PerkHelper.AddPerkBonusForTown(DefaultPerks.Roguery.SaltTheEarth, town, ref explainedNumber);
@@ -98,16 +98,16 @@ namespace KingdomPoliticsExpanded
                 explainedNumber = Campaign.Current.Models.SettlementMilitiaModel.CalculateMilitiaChange(settlement);
             else
                 explainedNumber = existing;
-            string s = new TextObject("{=gHnfFi1s}Retired").ToString();
-            float num = 0.0f;
+            string retiredLine = new TextObject("{=gHnfFi1s}Retired").ToString();
+            float dailyChange = 0.0f;
             // The retirement line is left out of the sum, because it scales with the current
             // militia count and is not part of the pressure toward the resting point.
             foreach ((string, float Number) line in explainedNumber.GetLines())
             {
-                if ((string)line.Item1 != s)
-                    num += line.Item2;
+                if (line.Item1 != retiredLine)
+                    dailyChange += line.Item2;
             }
-            return num / 0.025f;
+            return dailyChange / 0.025f;
         }
 
         /// <summary>
@@ -128,21 +128,20 @@ namespace KingdomPoliticsExpanded
                 if (restingPoint < 0f)
                     restingPoint = 0.0f;
 
-                var iSoldiers = 100f;
-                var iCap = 25f;
+                var militiaTarget = 100f;
+                var supportCap = 25f;
                 if (settlement.IsTown)
                 {
-                    iCap = 100f;
-                    iSoldiers = 400f;
+                    supportCap = 100f;
+                    militiaTarget = 400f;
                 }
 
                 if (settlement.IsCastle)
                 {
-                    
-                    iCap = 50f;
-                    iSoldiers = 300f;
+                    supportCap = 50f;
+                    militiaTarget = 300f;
                 }
-                num += MBMath.ClampFloat(1f-restingPoint / iSoldiers, 0.0f, 1.0f) * iCap
+                num += MBMath.ClampFloat(1f-restingPoint / militiaTarget, 0.0f, 1.0f) * supportCap
                        * amount;
             }
 
@@ -155,22 +154,22 @@ namespace KingdomPoliticsExpanded
         /// </summary>
         internal static float GetSettlementSecurityRestingPoint(Settlement s, float withBonus = 0f)
         {
-            string s1 = GameTexts.FindText("str_security_drift").ToString();
+            string driftLine = GameTexts.FindText("str_security_drift").ToString();
             ExplainedNumber explainedNumber = Campaign.Current.Models.SettlementSecurityModel.CalculateSecurityChange(s.Town);
-            float num = 0.0f;
+            float dailyChange = 0.0f;
             foreach ((string, float Number) line in explainedNumber.GetLines())
             {
-                if ((string)line.Item1 != s1)
-                    num += line.Item2;
+                if (line.Item1 != driftLine)
+                    dailyChange += line.Item2;
             }
 
             if(withBonus!=0f)
-                num+=withBonus;
+                dailyChange+=withBonus;
 
-            float val1 = num * 15f + Campaign.Current.Models.SettlementSecurityModel.SecurityDriftMedium;
-            if ((double)val1 < 0.0)
-                val1 = 0.0f;
-            return val1;
+            float restingPoint = dailyChange * 15f + Campaign.Current.Models.SettlementSecurityModel.SecurityDriftMedium;
+            if (restingPoint < 0f)
+                restingPoint = 0.0f;
+            return restingPoint;
         }
 
         /// <summary>
@@ -200,21 +199,21 @@ namespace KingdomPoliticsExpanded
         {
             var max = 90f;
 
-            var sLoyalty = GameTexts.FindText("str_loyalty_drift").ToString();
+            var driftLine = GameTexts.FindText("str_loyalty_drift").ToString();
             if (settlement?.Town == null || (!settlement.IsTown && !settlement.IsCastle)) return 0f;
 
             var loyaltyChange =
                 Campaign.Current.Models.SettlementLoyaltyModel.CalculateLoyaltyChange(settlement.Town);
-            float val = 0.0f;
+            float dailyChange = 0.0f;
             foreach ((string, float Number) line in loyaltyChange.GetLines())
-                if ((string) line.Item1 != sLoyalty)
-                    val += line.Item2;
-            float val1 = val/0.1f +
+                if (line.Item1 != driftLine)
+                    dailyChange += line.Item2;
+            float restingPoint = dailyChange/0.1f +
                          Campaign.Current.Models.SettlementLoyaltyModel.LoyaltyDriftMedium;
-            if ((double) val1 < 0.0)
-                val1 = 0.0f;
+            if (restingPoint < 0f)
+                restingPoint = 0.0f;
 
-            return MBMath.ClampFloat((1f - val1 / max), 0f,
+            return MBMath.ClampFloat((1f - restingPoint / max), 0f,
                 1f) * 150f * amount;
 
 
@@ -249,7 +248,7 @@ namespace KingdomPoliticsExpanded
                 supportMod = MathF.Abs(amount / dailyChange);
             }
             supportMod = MBMath.ClampFloat(supportMod, 0f, .5f) * 2f;
-            return (float) (200d * supportMod);
+            return 200f * supportMod;
         }
 
         /// <summary>
@@ -266,7 +265,7 @@ namespace KingdomPoliticsExpanded
                supportMod= MathF.Abs(amount / dailyCharge);
             }
             supportMod = MBMath.ClampFloat(supportMod, 0f, .1f) * 10f;
-            return (float)(200d*supportMod);
+            return 200f * supportMod;
         }
 
         /// <summary>

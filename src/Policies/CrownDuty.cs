@@ -20,10 +20,10 @@ namespace KingdomPoliticsExpanded.Policies
             if (clan.Kingdom.RulingClan == clan)
             {
                 // Castles and villages add 0, so only towns count.
-                float kingdomTaffifs = clan.Kingdom.Settlements.AsEnumerable()
-                    .Sum(x => x.IsTown && x.Town != null ? Utilities.GetTownTaffifs(x.Town) : 0f);
+                float kingdomTariffs = clan.Kingdom.Settlements.AsEnumerable()
+                    .Sum(x => x.IsTown && x.Town != null ? Utilities.GetTownTariffs(x.Town) : 0f);
 
-                positiveRatingSum += Utilities.GetClanIncomeSupport(clan, kingdomTaffifs * 0.05f);
+                positiveRatingSum += Utilities.GetClanIncomeSupport(clan, kingdomTariffs * 0.05f);
             }
             else
             {
