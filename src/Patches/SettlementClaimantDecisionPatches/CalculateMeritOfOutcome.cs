@@ -29,71 +29,70 @@ namespace KingdomPoliticsExpanded.Patches.SettlementClaimantDecisionPatches
             {
                 return;
             }
-            float num = 0f;
-            float num2 = 1f;
-            int num3 = 0;
-            // Distances start above the map diagonal to mean "no fief found"; num4 and num5 keep
-            // the two nearest own fiefs.
-            float num4 = Campaign.MapDiagonal + 1f;
-            float num5 = Campaign.MapDiagonal + 1f;
+            float clanFiefValue = 0f;
+            float kingdomFiefValue = 1f;
+            int clanFiefCount = 0;
+            // Distances start above the map diagonal to mean "no fief found"; nearestDistance and
+            // secondNearestDistance keep the two nearest own fiefs.
+            float nearestDistance = Campaign.MapDiagonal + 1f;
+            float secondNearestDistance = Campaign.MapDiagonal + 1f;
             // Average castles and towns per clan; the division assumes the kingdom has at least
             // one clan.
-            float num6 = (float)kingdom.Settlements.AsEnumerable<Settlement>().Sum((Settlement s) => s.IsCastle ? 1 : 0) / (float)kingdom.Clans.Count;
-            float num7 = (float)kingdom.Settlements.AsEnumerable<Settlement>().Sum((Settlement s) => s.IsTown ? 1 : 0) / (float)kingdom.Clans.Count;
+            float averageCastles = (float)kingdom.Settlements.AsEnumerable().Sum(s => s.IsCastle ? 1 : 0) / kingdom.Clans.Count;
+            float averageTowns = (float)kingdom.Settlements.AsEnumerable().Sum(s => s.IsTown ? 1 : 0) / kingdom.Clans.Count;
             foreach (Settlement settlement in kingdom.Settlements)
             {
                 if (settlement.IsFortification)
                 {
-                    num2 += settlement.GetSettlementValueForFaction(kingdom);
+                    kingdomFiefValue += settlement.GetSettlementValueForFaction(kingdom);
                     // The clan's own fiefs, excluding the one being awarded, add to its holdings
                     // and distance checks.
-                    if (!(settlement.OwnerClan != clan) && !(__instance.Settlement == settlement))
+                    if (settlement.OwnerClan == clan && __instance.Settlement != settlement)
                     {
-                        num += settlement.GetSettlementValueForFaction(kingdom);
-                        float num8;
-                        if (Campaign.Current.Models.MapDistanceModel.GetDistance(settlement, __instance.Settlement, num5, out num8))
+                        clanFiefValue += settlement.GetSettlementValueForFaction(kingdom);
+                        if (Campaign.Current.Models.MapDistanceModel.GetDistance(settlement, __instance.Settlement, secondNearestDistance, out float distance))
                         {
-                            if (num8 < num4)
+                            if (distance < nearestDistance)
                             {
-                                num5 = num4;
-                                num4 = num8;
+                                secondNearestDistance = nearestDistance;
+                                nearestDistance = distance;
                             }
-                            else if (num8 < num5)
+                            else if (distance < secondNearestDistance)
                             {
-                                num5 = num8;
+                                secondNearestDistance = distance;
                             }
                         }
-                        num3++;
+                        clanFiefCount++;
                     }
                 }
             }
             // With no own fief the reference distance itself gives a proximity factor of 1.
-            float num9 = Campaign.AverageDistanceBetweenTwoFortifications * 1.5f;
-            float num10 = num9 * 0.25f;
-            float num11 = num9;
-            if (num5 < Campaign.MapDiagonal)
+            float referenceDistance = Campaign.AverageDistanceBetweenTwoFortifications * 1.5f;
+            float minimumDistance = referenceDistance * 0.25f;
+            float fiefDistance = referenceDistance;
+            if (secondNearestDistance < Campaign.MapDiagonal)
             {
-                num11 = (num5 + num4) / 2f;
+                fiefDistance = (secondNearestDistance + nearestDistance) / 2f;
             }
-            else if (num4 < Campaign.MapDiagonal)
+            else if (nearestDistance < Campaign.MapDiagonal)
             {
-                num11 = num4;
+                fiefDistance = nearestDistance;
             }
             // Nearer fiefs raise merit, clamped between a quarter of the reference and 400.
             // Example: reference 100, distance 25 gives sqrt(4) = 2.
-            float num12 = MathF.Pow(num9 / MathF.Max(num10, MathF.Min(400f, num11)), 0.5f);
-            float num13 = 0f;
+            float proximityFactor = MathF.Pow(referenceDistance / MathF.Max(minimumDistance, MathF.Min(400f, fiefDistance)), 0.5f);
+            float partyStrength = 0f;
             foreach (WarPartyComponent warPartyComponent in clan.WarPartyComponents)
             {
-                if (((PartyComponent)warPartyComponent)?.MobileParty?.Party != null)
+                if (warPartyComponent?.MobileParty?.Party != null)
                 {
-                    num13 += ((PartyComponent)warPartyComponent).MobileParty.Party.TotalStrength;
+                    partyStrength += warPartyComponent.MobileParty.Party.TotalStrength;
                 }
             }
-            float num14 = 0f;
+            float strengthMerit = 0f;
             SettlementClaimantVoting.KPESettlementClaimantCampaignBehavior campaignBehavior = Campaign.Current.GetCampaignBehavior<SettlementClaimantVoting.KPESettlementClaimantCampaignBehavior>();
-            float num15 = 0f;
-            float num16 = 0f;
+            float warScoreMerit = 0f;
+            float siegeMerit = 0f;
             if (campaignBehavior != null)
             {
                 // A player who opted out for this settlement gets a fixed low merit of 0.5.
@@ -112,56 +111,55 @@ namespace KingdomPoliticsExpanded.Patches.SettlementClaimantDecisionPatches
                 {
                     // Siege participation and war score against the old owner are each scaled by
                     // 175; without an old owner a tenth of party strength is used instead.
-                    num16 = campaignBehavior.GetSiegeParticipationScoreOfClan(__instance.Settlement, clan, oldSettlementOwner) * 175f;
-                    num15 = campaignBehavior.GetWarScoreOfClanInWarWith(clan, oldSettlementOwner) * 175f;
+                    siegeMerit = campaignBehavior.GetSiegeParticipationScoreOfClan(__instance.Settlement, clan, oldSettlementOwner) * 175f;
+                    warScoreMerit = campaignBehavior.GetWarScoreOfClanInWarWith(clan, oldSettlementOwner) * 175f;
                 }
                 else
                 {
-                    num14 = num13 / 10f;
+                    strengthMerit = partyStrength / 10f;
                 }
             }
             else
             {
-                num14 = num13 / 10f;
+                strengthMerit = partyStrength / 10f;
             }
             float settlementValueForFaction = __instance.Settlement.GetSettlementValueForFaction(kingdom);
             // A clan with no fief gets a flat bonus of 80 for a castle.
-            float num17 = (num3 == 0 && __instance.Settlement.IsCastle) ? 80f : 0f;
-            float num18 = (kingdom.Clans.Count > 0) ? (num2 / kingdom.Clans.Count) : 0f;
-            float p = 0f;
-            if (num17 == 0f && num18 > 0f && num / num18 < 0.7f)
+            float landlessCastleBonus = (clanFiefCount == 0 && __instance.Settlement.IsCastle) ? 80f : 0f;
+            float averageFiefValue = (kingdom.Clans.Count > 0) ? (kingdomFiefValue / kingdom.Clans.Count) : 0f;
+            float lowHoldingsBonus = 0f;
+            if (landlessCastleBonus == 0f && averageFiefValue > 0f && clanFiefValue / averageFiefValue < 0.7f)
             {
                 // Clans holding under 70% of the average value get up to 40 extra. Example: ratio
                 // 0.5 gives 20.
-                p = MBMath.ClampFloat((0.7f - num / num18) * 100f, 0f, 40f);
+                lowHoldingsBonus = MBMath.ClampFloat((0.7f - clanFiefValue / averageFiefValue) * 100f, 0f, 40f);
             }
             if (__instance.Settlement?.Town != null && __instance.Settlement.Town.LastCapturedBy == clan)
             {
                 // The clan that captured the town gets its siege score raised by half.
-                num16 *= 1.5f;
+                siegeMerit *= 1.5f;
             }
             // Poorer leaders get up to 30 extra; at 10000 gold this is 20.
-            float num19 = (clan.Leader.Gold < 30000) ? MathF.Min(30f, 30f - (float)clan.Leader.Gold / 1000f) : 0f;
-            float num20 = __result;
-            float num21 = num14 + num15 + num16 + num17 + num19 + (float)p;
+            float poorLeaderBonus = (clan.Leader.Gold < 30000) ? MathF.Min(30f, 30f - clan.Leader.Gold / 1000f) : 0f;
+            float merit = strengthMerit + warScoreMerit + siegeMerit + landlessCastleBonus + poorLeaderBonus + lowHoldingsBonus;
             // Need falls as the clan's share of total fief value rises; clans below average are
             // raised, others cut to 85%.
-            float num22 = 1f - (num + settlementValueForFaction) / num2;
-            if (num + settlementValueForFaction < num18)
+            float need = 1f - (clanFiefValue + settlementValueForFaction) / kingdomFiefValue;
+            if (clanFiefValue + settlementValueForFaction < averageFiefValue)
             {
-                num22 = 1f + num22 * 0.3f;
+                need = 1f + need * 0.3f;
             }
             else
             {
-                num22 *= 0.85f;
+                need *= 0.85f;
             }
-            int num23 = clan.Settlements.AsEnumerable<Settlement>().Sum((Settlement s) => s.IsCastle ? 1 : 0);
-            int num24 = clan.Settlements.AsEnumerable<Settlement>().Sum((Settlement s) => s.IsTown ? 1 : 0);
+            int clanCastles = clan.Settlements.AsEnumerable().Sum(s => s.IsCastle ? 1 : 0);
+            int clanTowns = clan.Settlements.AsEnumerable().Sum(s => s.IsTown ? 1 : 0);
             // Owning fewer castles or towns than average raises need; towns weigh double castles.
-            num22 += (num6 - (float)num23) * 0.05f + (num7 - (float)num24) * 0.1f;
+            need += (averageCastles - clanCastles) * 0.05f + (averageTowns - clanTowns) * 0.1f;
             // Need never goes below zero, so overfed clans get zero merit.
-            num22 = ((num22 < 0f) ? 0f : num22);
-            __result = num21 * 0.2f * num22 * num12;
+            need = ((need < 0f) ? 0f : need);
+            __result = merit * 0.2f * need * proximityFactor;
         }
     }
 }
