@@ -27,7 +27,7 @@ namespace KingdomPoliticsExpanded.Patches
 
             // Read by reflection because the field is private; an inverted decision is a vote to
             // repeal an active policy, so "for" and "against" swap meaning.
-            bool isInverted = ((bool)AccessTools.Field(__instance.GetType(), "_isInvertedDecision").GetValue(__instance));
+            bool isInverted = (bool)AccessTools.Field(__instance.GetType(), "_isInvertedDecision").GetValue(__instance);
             // The cast assumes every outcome of a policy decision is a PolicyDecisionOutcome; any
             // other type would make this a null dereference.
             bool favorForProposal = (possibleOutcome as KingdomPolicyDecision.PolicyDecisionOutcome).ShouldDecisionBeEnforced; // Determines if the outcome enforces the proposed decision (true) or not (false)
@@ -38,199 +38,199 @@ namespace KingdomPoliticsExpanded.Patches
 
             // If the policy we are dealing with is one we changed:
             // ---------------
-            bool shoudlBeModified = false;
-            (float forProposalVal, float forOutcomeVal) supports = (0.0f, 0.0f);
+            bool shouldBeModified = false;
+            (float forProposalVal, float againstProposalVal) supports = (0.0f, 0.0f);
             if (policy == DefaultPolicies.LandTax)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 // Each handler returns a pair: support for enacting the policy and support for the
                 // opposite outcome.
                 supports = LandTax.Handle(clan);
             }
             if (policy == DefaultPolicies.StateMonopolies)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = StateMonopolies.Handle(clan);
             }
             if (policy == DefaultPolicies.SacredMajesty)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = SacredMajesty.Handle(clan);
             }
             if (policy == DefaultPolicies.Magistrates)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = Magistrates.Handle(clan);
             }
             if (policy == DefaultPolicies.DebasementOfTheCurrency)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = DebasementOfTheCurrency.Handle(clan);
             }
             if (policy == DefaultPolicies.PrecarialLandTenure)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = PrecarialLandTenure.Handle(clan);
             }
             if (policy == DefaultPolicies.CrownDuty)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = CrownDuty.Handle(clan);
             }
             if (policy == DefaultPolicies.ImperialTowns)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = ImperialTowns.Handle(clan);
             }
             if (policy == DefaultPolicies.RoyalCommissions)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = RoyalCommissions.Handle(clan);
             }
             if (policy == DefaultPolicies.RoyalGuard)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = RoyalGuard.Handle(clan);
             }
             if (policy == DefaultPolicies.WarTax)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = WarTax.Handle(clan);
             }
             if (policy == DefaultPolicies.RoyalPrivilege)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = RoyalPrivilege.Handle(clan);
             }
             if (policy == DefaultPolicies.KingsMercenaries)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = KingsMercenaries.Handle(clan);
             }
             if (policy == DefaultPolicies.Senate)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = Senate.Handle(clan);
             }
             if (policy == DefaultPolicies.LordsPrivyCouncil)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = LordsPrivyCouncil.Handle(clan);
             }
             if (policy == DefaultPolicies.MilitaryCoronae)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = MilitaryCoronae.Handle(clan);
             }
             if (policy == DefaultPolicies.FeudalInheritance)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = FeudalInheritance.Handle(clan);
             }
             if (policy == DefaultPolicies.Serfdom)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = Serfdom.Handle(clan);
             }
             if (policy == DefaultPolicies.NobleRetinues)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = NobleRetinues.Handle(clan);
             }
             if (policy == DefaultPolicies.CastleCharters)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = CastleCharters.Handle(clan);
             }
             if (policy == DefaultPolicies.Bailiffs)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = Bailiffs.Handle(clan);
             }
             if (policy == DefaultPolicies.HuntingRights)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = HuntingRights.Handle(clan);
             }
             if (policy == DefaultPolicies.RoadTolls)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = RoadTolls.Handle(clan);
             }
             if (policy == DefaultPolicies.Peerage)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = Peerage.Handle(clan);
             }
             if (policy == DefaultPolicies.Marshals)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = Marshals.Handle(clan);
             }
             if (policy == DefaultPolicies.CouncilOfTheCommons)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = CouncilOfTheCommons.Handle(clan);
             }
             if (policy == DefaultPolicies.ForgivenessOfDebts)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = ForgivenessOfDebts.Handle(clan);
             }
             if (policy == DefaultPolicies.Citizenship)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = Citizenship.Handle(clan);
             }
             if (policy == DefaultPolicies.TribunesOfThePeople)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = TribunesOfThePeople.Handle(clan);
             }
             if (policy == DefaultPolicies.GrazingRights)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = GrazingRights.Handle(clan);
             }
             if (policy == DefaultPolicies.LandGrantsForVeterans)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = LandGrantsForVeterans.Handle(clan);
             }
             if (policy == DefaultPolicies.Lawspeakers)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = Lawspeakers.Handle(clan);
             }
             if (policy == DefaultPolicies.TrialByJury)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = TrialByJury.Handle(clan);
             }
             if (policy == DefaultPolicies.Cantons)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = Cantons.Handle(clan);
             }
             // The mod's own policy, registered on SubModule, goes through the same path as the
             // built-in ones.
             if (policy == SubModule.CustomPolicies.ForeignCitizenship)
             {
-                shoudlBeModified = true;
+                shouldBeModified = true;
                 supports = ForeignCitizenship.Handle(clan);
             }
 
             // GENERIC:
             // keep the original result in case we didnt at all modify the supports
-            if (supports.forProposalVal == 0.0f && supports.forOutcomeVal == 0.0f)
+            if (supports.forProposalVal == 0.0f && supports.againstProposalVal == 0.0f)
             {
                 // A handler returning (0, 0) counts as "no opinion" and keeps the vanilla value; a
                 // real zero support in both slots cannot be expressed.
-                shoudlBeModified = false;
+                shouldBeModified = false;
             }
 
             // alter the support of a policy
-            if (shoudlBeModified)
+            if (shouldBeModified)
             {
                 // When repealing, the outcome that enforces the decision removes the policy, so it
                 // takes the handler's "against the policy" value.
@@ -238,11 +238,11 @@ namespace KingdomPoliticsExpanded.Patches
                 {
                     // Example: handler gives (30, -10); on a repeal vote the enforcing outcome
                     // gets -10 and the other outcome 30.
-                    __result = favorForProposal ? (supports.forOutcomeVal) : (supports.forProposalVal);
+                    __result = favorForProposal ? supports.againstProposalVal : supports.forProposalVal;
                 }
                 else
                 {
-                    __result = favorForProposal ? (supports.forProposalVal) : (supports.forOutcomeVal);
+                    __result = favorForProposal ? supports.forProposalVal : supports.againstProposalVal;
                 }
             }
         }

@@ -20,31 +20,31 @@ namespace KingdomPoliticsExpanded.Patches.KingdomElectionPatches
         /// </summary>
         static void Postfix(KingdomElection __instance)
         {
-            MBList<DecisionOutcome> _possibleOutcomes = (MBList<DecisionOutcome>)AccessTools.Field(__instance.GetType(), "_possibleOutcomes").GetValue(__instance);
-            List<Supporter> _supporters = (List<Supporter>)AccessTools.Field(__instance.GetType(), "_supporters").GetValue(__instance);
-            KingdomDecision _decision = (KingdomDecision)AccessTools.Field(__instance.GetType(), "_decision").GetValue(__instance);
+            MBList<DecisionOutcome> possibleOutcomes = (MBList<DecisionOutcome>)AccessTools.Field(__instance.GetType(), "_possibleOutcomes").GetValue(__instance);
+            List<Supporter> supporters = (List<Supporter>)AccessTools.Field(__instance.GetType(), "_supporters").GetValue(__instance);
+            KingdomDecision decision = (KingdomDecision)AccessTools.Field(__instance.GetType(), "_decision").GetValue(__instance);
 
             // Stops on empty lists, which also rules out dividing by zero supporters below.
-            if (_possibleOutcomes == null || _supporters == null || _decision == null || _possibleOutcomes.Count < 1 || _supporters.Count < 1)
+            if (possibleOutcomes == null || supporters == null || decision == null || possibleOutcomes.Count < 1 || supporters.Count < 1)
                 return;
 
             Dictionary<DecisionOutcome, float> supporterCount = new Dictionary<DecisionOutcome, float>();
 
-            foreach (Supporter supporter in _supporters)
+            foreach (Supporter supporter in supporters)
             {
                 // Starts at float.MinValue so the first outcome is always picked even with
                 // negative support; ties keep the earlier outcome.
                 float supportMax = float.MinValue;
                 DecisionOutcome bestSupport = null;
 
-                foreach (DecisionOutcome possibleOutcome in _possibleOutcomes)
+                foreach (DecisionOutcome possibleOutcome in possibleOutcomes)
                 {
                     if (!supporterCount.ContainsKey(possibleOutcome))
                     {
                         supporterCount.Add(possibleOutcome, 0);
                     }
 
-                    float determinedSupport = _decision.DetermineSupport(supporter.Clan, possibleOutcome);
+                    float determinedSupport = decision.DetermineSupport(supporter.Clan, possibleOutcome);
 
                     if (determinedSupport > supportMax)
                     {
@@ -56,10 +56,10 @@ namespace KingdomPoliticsExpanded.Patches.KingdomElectionPatches
                 supporterCount[bestSupport] += 1;
             }
 
-            foreach (DecisionOutcome possibleOutcome in _possibleOutcomes)
+            foreach (DecisionOutcome possibleOutcome in possibleOutcomes)
             {
                 AccessTools.Property(possibleOutcome.GetType(), "Likelihood").SetValue(possibleOutcome, 
-                    supporterCount[possibleOutcome] / _supporters.Count);
+                    supporterCount[possibleOutcome] / supporters.Count);
             }
         }
     }
@@ -74,7 +74,7 @@ namespace KingdomPoliticsExpanded.Patches.KingdomElectionPatches
         {
             // Starting slightly above zero keeps the division below defined when no outcome has
             // points, leaving every win chance near zero.
-            float num = 0.001f;
+            float totalSupportPoints = 0.001f;
 
             foreach (DecisionOutcome decisionOutcome in (List<DecisionOutcome>)
                 AccessTools.Field(__instance.GetType(), "_possibleOutcomes").GetValue(__instance))
@@ -96,15 +96,15 @@ namespace KingdomPoliticsExpanded.Patches.KingdomElectionPatches
                 // TotalSupportPoints has no public setter here, so it is written by reflection.
                 AccessTools.Property(decisionOutcome.GetType(), "TotalSupportPoints")
                     .SetValue(decisionOutcome, points);
-                num += decisionOutcome.TotalSupportPoints;
+                totalSupportPoints += decisionOutcome.TotalSupportPoints;
             }
 
-            foreach (DecisionOutcome decisionOutcome2 in (List<DecisionOutcome>)
+            foreach (DecisionOutcome decisionOutcome in (List<DecisionOutcome>)
                 AccessTools.Field(__instance.GetType(), "_possibleOutcomes").GetValue(__instance))
             {
                 // Win chances sum to just under 1 because of the small starting total.
-                AccessTools.Property(decisionOutcome2.GetType(), "WinChance")
-                    .SetValue(decisionOutcome2, decisionOutcome2.TotalSupportPoints / num);
+                AccessTools.Property(decisionOutcome.GetType(), "WinChance")
+                    .SetValue(decisionOutcome, decisionOutcome.TotalSupportPoints / totalSupportPoints);
             }
 
             return false;
