@@ -18,7 +18,7 @@ namespace KingdomPoliticsExpanded.Policies
             // 10% per supporter notable residing in the same kingdom as clan.
             int minorNobles = clan.SupporterNotables.Sum(notable => notable.CurrentSettlement?.MapFaction == clan.MapFaction ? 1 : 0 /* Being in the same kingdom as clan */);
             // Example: 4 supporters in the kingdom give a factor of 0.4, and none gives 0.
-            float minorStewards = minorNobles * 1 * 0.1f;
+            float minorStewards = minorNobles * 0.1f;
 
             // A notable with no current settlement is not counted.
             float negativeRatingSum = Utilities.GetClanInfluenceSupport(clan, minorStewards);
@@ -39,9 +39,7 @@ namespace KingdomPoliticsExpanded.Policies
 
             float positiveRatingSum = Utilities.GetClanIncomeSupport(clan, totalTownTaxes);
 
-            var result = (negativeRatingSum, positiveRatingSum);
-
-            return result;
+            return (negativeRatingSum, positiveRatingSum);
         }
     }
 }

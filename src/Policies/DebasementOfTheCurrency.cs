@@ -33,8 +33,7 @@ namespace KingdomPoliticsExpanded.Policies
             // Applied to the ruler as well.
             negativeRatingSum += Utilities.GetClanLoyaltySupport(clan, 1f);
 
-            var result = (positiveRatingSum, negativeRatingSum);
-            return result;
+            return (positiveRatingSum, negativeRatingSum);
         }
     }
 }

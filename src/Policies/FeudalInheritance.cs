@@ -36,7 +36,7 @@ namespace KingdomPoliticsExpanded.Policies
             }
 
             // Every settlement counts, villages included: 10 settlements give a factor of 1.0.
-            negativeSum += Utilities.GetClanInfluenceSupport(clan, ((float)clan.Settlements.Count) * 0.1f);
+            negativeSum += Utilities.GetClanInfluenceSupport(clan, clan.Settlements.Count * 0.1f);
 
             return (negativeSum, positiveSum);
         }

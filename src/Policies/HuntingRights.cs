@@ -13,7 +13,7 @@ namespace KingdomPoliticsExpanded.Policies
         /// </summary>
         internal static (float, float) Handle(Clan clan)
         {
-            /// Least is better, bribe them with money for support.
+            // Least is better, bribe them with money for support.
 
             float negativeRatingSum = 0f;
             float positiveRatingSum = 0f;

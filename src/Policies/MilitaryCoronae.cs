@@ -12,11 +12,11 @@ namespace KingdomPoliticsExpanded.Policies
         /// </summary>
         internal static (float, float) Handle(Clan clan)
         {
-            /// Most is better, as it only gives you more influence/relations for more clan party upkeep. Inflict to kingdom instead. 
+            // Most is better, as it only gives you more influence/relations for more clan party upkeep. Inflict to kingdom instead. 
 
             float negativeRatingSum = Utilities.GetClanInfluenceSupport(clan, 1f);
 
-            /// 10% of clan's total upkeep.
+            // 10% of clan's total upkeep.
             float totalUpkeep = Utilities.GetClanDailyPartyExpenses(clan) * 0.1f;
 
             // Example: an upkeep of 300 gives an amount of 30.

@@ -23,7 +23,7 @@ namespace KingdomPoliticsExpanded.Policies
             float positiveRatingSum = 0f;
             float negativeRatingSum = 0f;
 
-            // Negative sum doesm't take base score of landed folks into account, so initiator gets no benefit from this
+            // Negative sum doesn't take base score of landed folks into account, so initiator gets no benefit from this
             foreach (var clanTown in clan.Settlements)
             {
                 if (!clanTown.IsTown && !clanTown.IsCastle)

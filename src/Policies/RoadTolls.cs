@@ -13,7 +13,7 @@ namespace KingdomPoliticsExpanded.Policies
         /// </summary>
         internal static (float, float) Handle(Clan clan)
         {
-            /// Least is better, bribe them with money for support.
+            // Least is better, bribe them with money for support.
 
             // Sum up all prosperity of towns
             float negativeRatingSum = clan.Settlements.AsEnumerable().Sum(x => x.IsTown ? Utilities.GetSettlementProsperitySupport(x, 0.2f) : 0f);

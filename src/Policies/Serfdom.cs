@@ -22,7 +22,7 @@ namespace KingdomPoliticsExpanded.Policies
             negativeRatingSum += Utilities.GetClanSecuritySupport(clan, 1f);
 
             // Also, if serfs are not valid, you risk causing all villages of this clan to revolt.
-            int villageCount = clan.Settlements.Where(x => x.IsVillage).AsEnumerable().Count();
+            int villageCount = clan.Settlements.Where(x => x.IsVillage).Count();
             if (villageCount > 0)
             {
                 // Example: 5 villages give a factor of 1.0. With no villages this step is skipped.

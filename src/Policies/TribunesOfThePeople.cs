@@ -40,9 +40,7 @@ namespace KingdomPoliticsExpanded.Policies
             // Example: town taxes of 400 give an amount of 20 against.
             negativeRatingSum += Utilities.GetClanIncomeSupport(clan, totalTownTaxes * 0.05f);
 
-            var result = (positiveRatingSum, negativeRatingSum);
-
-            return result;
+            return (positiveRatingSum, negativeRatingSum);
         }
     }
 }
