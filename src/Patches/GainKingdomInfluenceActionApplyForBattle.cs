@@ -35,7 +35,6 @@ namespace KingdomPoliticsExpanded.Patches
                 // Example: 20 influence becomes 18.
                 value -= value * 0.1f;    // Deduct 10% of influence you would get killing a kingdom enemy.
             }
-            return;
         }
     }
 }

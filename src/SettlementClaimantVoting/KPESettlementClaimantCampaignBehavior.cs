@@ -470,22 +470,22 @@ namespace KingdomPoliticsExpanded.SettlementClaimantVoting
         {
             if (dataStore.IsSaving)
             {
-                string serializedKingdoms = JsonConvert.SerializeObject(_kingdoms);
+                string serialized = JsonConvert.SerializeObject(_kingdoms);
                 // Strings are split into chunks of 30719 characters before saving; loading joins
                 // the chunks in order.
-                string[] serializedChunks = StringToChunks(serializedKingdoms, 30719).ToArray<string>();
+                string[] serializedChunks = StringToChunks(serialized, 30719).ToArray();
                 dataStore.SyncData("warscores", ref serializedChunks);
 
-                serializedKingdoms = JsonConvert.SerializeObject(_oldSettlementOwners);
-                serializedChunks = StringToChunks(serializedKingdoms, 30719).ToArray<string>();
+                serialized = JsonConvert.SerializeObject(_oldSettlementOwners);
+                serializedChunks = StringToChunks(serialized, 30719).ToArray();
                 dataStore.SyncData("oldSettlementOwners", ref serializedChunks);
 
-                serializedKingdoms = JsonConvert.SerializeObject(_siegeParticipationScores);
-                serializedChunks = StringToChunks(serializedKingdoms, 30719).ToArray<string>();
+                serialized = JsonConvert.SerializeObject(_siegeParticipationScores);
+                serializedChunks = StringToChunks(serialized, 30719).ToArray();
                 dataStore.SyncData("siegeParticipationScores", ref serializedChunks);
 
-                serializedKingdoms = JsonConvert.SerializeObject(_playerOwnershipOptOut);
-                serializedChunks = StringToChunks(serializedKingdoms, 30719).ToArray<string>();
+                serialized = JsonConvert.SerializeObject(_playerOwnershipOptOut);
+                serializedChunks = StringToChunks(serialized, 30719).ToArray();
                 dataStore.SyncData("playerOwnershipOptOut", ref serializedChunks);
 
                 dataStore.SyncData("SettlementClaimantVotingDisabled", ref SettlementClaimantVotingDisabled);
@@ -493,31 +493,31 @@ namespace KingdomPoliticsExpanded.SettlementClaimantVoting
 
             if (dataStore.IsLoading)
             {
-                string[] serializedKingdoms = Array.Empty<string>();
+                string[] serializedChunks = Array.Empty<string>();
 
                 // A missing key leaves the field as constructed, so older saves load with empty
                 // tables.
-                if (dataStore.SyncData("warscores", ref serializedKingdoms) && serializedKingdoms != null)
+                if (dataStore.SyncData("warscores", ref serializedChunks) && serializedChunks != null)
                 {
-                    _kingdoms = JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, WarScore>>>(ChunksToString(serializedKingdoms));
+                    _kingdoms = JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, WarScore>>>(ChunksToString(serializedChunks));
                 }
 
-                serializedKingdoms = Array.Empty<string>();
-                if (dataStore.SyncData("oldSettlementOwners", ref serializedKingdoms) && serializedKingdoms != null)
+                serializedChunks = Array.Empty<string>();
+                if (dataStore.SyncData("oldSettlementOwners", ref serializedChunks) && serializedChunks != null)
                 {
-                    _oldSettlementOwners = JsonConvert.DeserializeObject<Dictionary<string, string>>(ChunksToString(serializedKingdoms));
+                    _oldSettlementOwners = JsonConvert.DeserializeObject<Dictionary<string, string>>(ChunksToString(serializedChunks));
                 }
 
-                serializedKingdoms = Array.Empty<string>();
-                if (dataStore.SyncData("siegeParticipationScores", ref serializedKingdoms) && serializedKingdoms != null)
+                serializedChunks = Array.Empty<string>();
+                if (dataStore.SyncData("siegeParticipationScores", ref serializedChunks) && serializedChunks != null)
                 {
-                    _siegeParticipationScores = JsonConvert.DeserializeObject<Dictionary<string, WarScore>>(ChunksToString(serializedKingdoms));
+                    _siegeParticipationScores = JsonConvert.DeserializeObject<Dictionary<string, WarScore>>(ChunksToString(serializedChunks));
                 }
 
-                serializedKingdoms = Array.Empty<string>();
-                if (dataStore.SyncData("playerOwnershipOptOut", ref serializedKingdoms) && serializedKingdoms != null)
+                serializedChunks = Array.Empty<string>();
+                if (dataStore.SyncData("playerOwnershipOptOut", ref serializedChunks) && serializedChunks != null)
                 {
-                    _playerOwnershipOptOut = JsonConvert.DeserializeObject<Dictionary<string, bool>>(ChunksToString(serializedKingdoms));
+                    _playerOwnershipOptOut = JsonConvert.DeserializeObject<Dictionary<string, bool>>(ChunksToString(serializedChunks));
                 }
 
                 // Field passed by ref so loading overwrites the current setting.

@@ -28,7 +28,7 @@ namespace KingdomPoliticsExpanded.Patches.DefaultClanFinanceModelPatches
             if (!kingdom.ActivePolicies.Contains(DefaultPolicies.CrownDuty))
                 return;
 
-            float explainedNumber = 0f;
+            float crownDutyIncome = 0f;
 
             foreach (Settlement settlement in kingdom.Settlements)
             {
@@ -63,12 +63,12 @@ namespace KingdomPoliticsExpanded.Patches.DefaultClanFinanceModelPatches
                 }
 
                 if (income > 0)
-                    explainedNumber += income;
+                    crownDutyIncome += income;
             }
 
-            if (explainedNumber > 0)
+            if (crownDutyIncome > 0)
                 goldChange.Add(
-                    explainedNumber,
+                    crownDutyIncome,
                     DefaultPolicies.CrownDuty.Name
                     );
         }

@@ -48,16 +48,16 @@ namespace KingdomPoliticsExpanded.Patches.MapEventSidePatches
 
             // The descriptor belongs to this side, so the party found here is the attacker's, not
             // the attacked troop's.
-            var troop = allocTroops[troopDesc1];
+            var mapEventParty = allocTroops[troopDesc1];
 
             // Reject non-kingdom troops
-            if (troop?.Party?.Owner?.Clan?.Kingdom is not { IsKingdomFaction: true })
+            if (mapEventParty?.Party?.Owner?.Clan?.Kingdom is not { IsKingdomFaction: true })
             {
                 return;
             }
 
             // Grab ally faction
-            var allyClan = troop.Party.Owner.Clan;
+            var allyClan = mapEventParty.Party.Owner.Clan;
             var allyFaction = allyClan.Kingdom;
 
             // Already guaranteed by the pattern check above; the repeat only matters if that check
@@ -68,9 +68,9 @@ namespace KingdomPoliticsExpanded.Patches.MapEventSidePatches
             }
 
             // Grab troop roster
-            var rosterField = AccessTools.Field(troop.GetType(), "_roster");
+            var rosterField = AccessTools.Field(mapEventParty.GetType(), "_roster");
 
-            var roster = (FlattenedTroopRoster)rosterField.GetValue(troop);
+            var roster = (FlattenedTroopRoster)rosterField.GetValue(mapEventParty);
             if (roster is null)
                 return;
 
@@ -86,7 +86,7 @@ namespace KingdomPoliticsExpanded.Patches.MapEventSidePatches
 
             // Passes null as the attacker's captain; the model's out value is the base score
             // before randomisation.
-            model.GetXpFromHit(troopObject, null, attackedTroop, troop.Party, damage, isFatal, isSimulatedHit ? MissionTypeEnum.SimulationBattle : MissionTypeEnum.Battle, out int score);
+            model.GetXpFromHit(troopObject, null, attackedTroop, mapEventParty.Party, damage, isFatal, isSimulatedHit ? MissionTypeEnum.SimulationBattle : MissionTypeEnum.Battle, out int score);
             // Adds a randomised rounding of the same value, so the score roughly doubles: a base
             // of 3.4 becomes 6 or 7 in total.
             score += MBRandom.RoundRandomized(score);
