@@ -83,15 +83,15 @@ namespace KingdomPoliticsExpanded.SettlementClaimantVoting
 
             Clan winningClan = ((SettlementClaimantDecision.ClanAsDecisionOutcome)chosenOutcome).Clan;
 
-            Kingdom kingdom1 = winningClan.Kingdom;
+            Kingdom winningKingdom = winningClan.Kingdom;
             // Null when the settlement changed hands by something other than a siege, in which
             // case no score is reset.
-            Kingdom kingdom2 = GetOldSettlementOwner(sdecision.Settlement);
+            Kingdom oldOwnerKingdom = GetOldSettlementOwner(sdecision.Settlement);
 
 
-            if (winningClan != null && kingdom1 != null && kingdom2 != null)
+            if (winningClan != null && winningKingdom != null && oldOwnerKingdom != null)
             {
-                WarScore ws = GetWarBetween(kingdom1, kingdom2);
+                WarScore ws = GetWarBetween(winningKingdom, oldOwnerKingdom);
 
                 if (ws != null)
                 {
@@ -408,20 +408,20 @@ namespace KingdomPoliticsExpanded.SettlementClaimantVoting
         /// </summary>
         internal WarScore GetWarBetween(Kingdom k1, Kingdom k2)
         {
-            string kingdom1name = k1.Id.ToString();
-            string kingdom2name = k2.Id.ToString();
+            string kingdom1Id = k1.Id.ToString();
+            string kingdom2Id = k2.Id.ToString();
 
-            if (!_kingdoms.ContainsKey(kingdom1name))
+            if (!_kingdoms.ContainsKey(kingdom1Id))
             {
-                _kingdoms.Add(kingdom1name, new Dictionary<string, WarScore>());
+                _kingdoms.Add(kingdom1Id, new Dictionary<string, WarScore>());
             }
 
-            if (!_kingdoms[kingdom1name].ContainsKey(kingdom2name))
+            if (!_kingdoms[kingdom1Id].ContainsKey(kingdom2Id))
             {
                 return null;
             }
 
-            return _kingdoms[kingdom1name][kingdom2name];
+            return _kingdoms[kingdom1Id][kingdom2Id];
         }
 
         /// <summary>

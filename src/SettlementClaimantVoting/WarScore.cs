@@ -71,7 +71,7 @@ namespace KingdomPoliticsExpanded.SettlementClaimantVoting
 
             // The division is done in decimal, so large long totals do not lose precision before
             // the cast to float.
-            return tScore > 0 ? (float)(((decimal)cScore) / ((decimal)tScore)) : 0f;
+            return tScore > 0 ? (float)((decimal)cScore / tScore) : 0f;
         }
 
         internal Kingdom Kingdom => Campaign.Current.CampaignObjectManager.Kingdoms.AsEnumerable()
