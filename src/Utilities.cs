@@ -117,7 +117,7 @@ namespace KingdomPoliticsExpanded
         /// </summary>
         internal static float GetClanMilitiaSupport(Clan clan, float amount)
         {
-            float num = 0f;
+            float support = 0f;
             foreach (Settlement settlement in clan.Settlements)
             {
                 if (settlement == null)
@@ -141,11 +141,11 @@ namespace KingdomPoliticsExpanded
                     supportCap = 50f;
                     militiaTarget = 300f;
                 }
-                num += MBMath.ClampFloat(1f-restingPoint / militiaTarget, 0.0f, 1.0f) * supportCap
+                support += MBMath.ClampFloat(1f-restingPoint / militiaTarget, 0.0f, 1.0f) * supportCap
                        * amount;
             }
 
-            return num;
+            return support;
         }
 
         /// <summary>
